@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameStart : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        // Records the device locale once at startup.
+        Analytics.StatRecordRecordStatCurrentLocale();
+    }
+}
