@@ -103,7 +103,7 @@ public class StateMachine<StateEnum, EventEnum>
         get { return "StateMachine< " + typeof(StateEnum) + ", " + typeof(EventEnum) + " >"; }
     }
 
-    public void SetupState(StateEnum state, EntryFunction entryFunction, ExitFunction exitFunction, UpdateFunction updateFunction)
+    public void SetupState(StateEnum state, EntryFunction EntryFunction, ExitFunction ExitFunction, UpdateFunction UpdateFunction)
     {
         if (isFinalized)
             throw new InvalidOperationException(StateMachineType + " can't SetupState after isFinalized");
@@ -112,12 +112,12 @@ public class StateMachine<StateEnum, EventEnum>
         // null callbacks are simply not stored.
         if (entryFunctions.ContainsKey(state) || updateFunctions.ContainsKey(state) || exitFunctions.ContainsKey(state))
             throw new InvalidOperationException(StateMachineType + ": State " + state + " already has some functions defined");
-        if (entryFunction != null)
-            entryFunctions.Add(state, entryFunction);
-        if (exitFunction != null)
-            exitFunctions.Add(state, exitFunction);
-        if (updateFunction != null)
-            updateFunctions.Add(state, updateFunction);
+        if (EntryFunction != null)
+            entryFunctions.Add(state, EntryFunction);
+        if (ExitFunction != null)
+            exitFunctions.Add(state, ExitFunction);
+        if (UpdateFunction != null)
+            updateFunctions.Add(state, UpdateFunction);
     }
 
     /**
@@ -125,8 +125,8 @@ public class StateMachine<StateEnum, EventEnum>
      * Setting the start state to null will create a transition for the first event to occur.
      * (This probably doesn't need to exist, honestly)
      */
-    public void SetupEvent(EventEnum transitionEvent, StateEnum? startState, StateEnum desiredState,
-                            StateChangeFunction stateChangeFunction)
+    public void SetupEvent(EventEnum transitionEvent, StateEnum? fromState, StateEnum toState,
+                            StateChangeFunction callbackFunction = null)
     {
         if (isFinalized)
             throw new InvalidOperationException(StateMachineType + " can't SetupEvent after isFinalized");
@@ -139,13 +139,13 @@ public class StateMachine<StateEnum, EventEnum>
 
         // Each event allows one transition per start state; a null start state is stored under
         // int.MinValue, so it matches only while the machine has no current state.
-        if (startStateToTransition.ContainsKey(StateEnumWrapper(startState)))
+        if (startStateToTransition.ContainsKey(StateEnumWrapper(fromState)))
         {
-            throw new InvalidOperationException(StateMachineType + " already has event " + transitionEvent + " from state " + startState + " defined.");
+            throw new InvalidOperationException(StateMachineType + " already has event " + transitionEvent + " from state " + fromState + " defined.");
         }
 
-        startStateToTransition.Add(StateEnumWrapper(startState), 
-                                    new TransitionInformation(desiredState, stateChangeFunction));
+        startStateToTransition.Add(StateEnumWrapper(fromState), 
+                                    new TransitionInformation(toState, callbackFunction));
     }
 
     /**

@@ -1,0 +1,9 @@
+/// <summary>
+/// The three ways to play; GameStateController starts the matching game controller.
+/// </summary>
+public enum GameMode
+{
+	Challenge,
+	ScoreAttack,
+	Blast,
+}
