@@ -56,6 +56,10 @@ public class MainMenuScreen : MenuScreen {
 			Analytics.StatRecordMainMenuButtonPress("High Scores");
 		});
 		
+		SpawnButtonAtWithTextAndDelegate(exitButtonTransform, "QUIT", delegate() {
+			Application.Quit();
+		});
+		
 		// Back or Menu on the main menu quits the application after the exit animation.
 		AddHardwareCallback(
 			delegate() {

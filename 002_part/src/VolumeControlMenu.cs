@@ -43,6 +43,7 @@ public class VolumeControlMenu : MonoBehaviour
         {
 			// The callback runs before this object is destroyed; a null exitButtonCallback throws
 			// here and the menu stays open.
+			VolumeController.Instance.SavePlayerPref();
 			exitButtonCallback();
 			
 			Destroy(gameObject);
@@ -83,6 +84,7 @@ public class VolumeControlMenu : MonoBehaviour
         // the same way.
         volumeControlMenu.AddHardwareCallback(delegate() 
         {
+			VolumeController.Instance.SavePlayerPref();
 			exitButtonCallback();
 			Destroy(gameObject);
         }, new KeyCode[] { KeyCode.Menu, KeyCode.Escape });
