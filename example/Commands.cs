@@ -78,11 +78,13 @@ public static class Commands
 		Host.Tap(ScreenPoint(found));
 	}
 
+	// Live, active buttons within the screen.
 	static IEnumerable<HitCollider> Tappables()
 	{
 		foreach (HitCollider hc in Host.All<HitCollider>())
 		{
-			if (Shown(hc.transform))
+			Vector2 p = ScreenPoint(hc);
+			if (Shown(hc.transform) && p.x >= 0 && p.y >= 0 && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height)
 			{
 				yield return hc;
 			}
@@ -130,9 +132,12 @@ public static class Commands
 		StringBuilder sb = new StringBuilder();
 		HashSet<Text> labels = new HashSet<Text>();
 		List<string> buttons = new List<string>();
-		foreach (HitCollider hc in Tappables())
+		foreach (HitCollider hc in Host.All<HitCollider>())
 		{
 			labels.Add(LabelText(hc));
+		}
+		foreach (HitCollider hc in Tappables())
+		{
 			string check = "";
 			if (hc.GetComponent<ToggleButton>() != null)
 			{
