@@ -203,7 +203,7 @@ public class LevelBackground : MonoBehaviour {
                 activeOneMaterial.mainTexture = texturePairArray[~nextOneTextureIndex].zeroTexture;
             }
             oneTextureIndex = nextOneTextureIndex;
-            activeTransitionMaterial.SetTexture("_Texture2", activeZeroMaterial.mainTexture);
+            activeTransitionMaterial.SetTexture("_Texture2", activeOneMaterial.mainTexture);
         }
     }
 
