@@ -30,6 +30,7 @@ public class MenuController : MonoBehaviour
 	[SerializeField] GameObject highScoresPrefab;
 
 	State currentState;
+	GameObject mainMenu;
 
 	public static MenuController Instance
 	{
@@ -53,7 +54,7 @@ public class MenuController : MonoBehaviour
 			switch (currentState)
 			{
 			case State.MainMenu:
-				UIUtil.Instance.InstantiateMenu(mainMenuPrefab);
+				mainMenu = UIUtil.Instance.InstantiateMenu(mainMenuPrefab);
 				break;
 			case State.Volume:
 				VolumeControlMenu volumeMenu = UIUtil.Instance.CreateVolumeControlMenu();
@@ -84,5 +85,14 @@ public class MenuController : MonoBehaviour
 	void Start()
 	{
 		CurrentState = State.MainMenu;
+	}
+
+	// Play started by a direct GameStateController.OnStartGame call (Blast) leaves the main menu showing; it goes with the menus.
+	void OnDestroy()
+	{
+		if (mainMenu != null)
+		{
+			Destroy(mainMenu);
+		}
 	}
 }
