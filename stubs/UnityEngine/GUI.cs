@@ -40,10 +40,10 @@ namespace UnityEngine
 			if (Engine.guiCurrent != null) Engine.guiCurrent.Add(text);
 		}
 
-		// True on the frame the host presses this label, if enabled.
+		// True on the frame the host presses this label, if enabled; a disabled button is drawn as "label (disabled)".
 		internal static bool Pressed(string text)
 		{
-			Drawn(text);
+			Drawn(enabled ? text : text + " (disabled)");
 			if (!enabled || Engine.guiPress == null || Engine.guiPressed || text != Engine.guiPress) return false;
 			Engine.guiPressed = true;
 			return true;
