@@ -197,17 +197,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static Object Load(string path, Type type)
-		{
-			Object o = Load(path);
-			return o != null && type.IsInstanceOfType(o) ? o : null;
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
-		}
 	}
 
 	public static class Time

@@ -101,17 +101,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			Engine.destroys.Add(new KeyValuePair<Object, double>(obj, t <= 0f ? double.MinValue : Engine.time + t));
 		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			return new List<T>(Host.All<T>()).ToArray();
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (T t in Host.All<T>()) return t;
-			return null;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

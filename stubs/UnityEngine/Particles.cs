@@ -14,7 +14,7 @@ namespace UnityEngine
 		public float minSize = 0.1f, maxSize = 0.1f;
 		public float minEnergy = 3f, maxEnergy = 3f;
 		public float minEmission = 50f, maxEmission = 50f;
-		public Vector3 worldVelocity, localVelocity, rndVelocity;
+		public Vector3 rndVelocity;
 		[NonSerialized] readonly List<float> particles = new List<float>();
 		[NonSerialized] float pending;
 		[NonSerialized] bool emitted;

@@ -71,12 +71,6 @@ namespace UnityEngine
 			}
 			return new Vector3((x / sx + 1f) * 0.5f * Screen.width, (y / sy + 1f) * 0.5f * Screen.height, z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 pos)
-		{
-			Ray r = ScreenPointToRay(pos);
-			return orthographic ? r.origin + r.direction * (pos.z - nearClipPlane) : r.GetPoint(pos.z);
-		}
 	}
 
 	public class PhysicMaterial : Object
@@ -210,11 +204,6 @@ namespace UnityEngine
 		{
 			if (ignore) ignored.Add(Key(collider1, collider2));
 			else ignored.Remove(Key(collider1, collider2));
-		}
-
-		public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-		{
-			return ignored.Contains(Key(collider1, collider2));
 		}
 	}
 }

@@ -141,20 +141,5 @@ namespace UnityEngine
 			q = Quaternion.Inverse(lr) * (q - lp);
 			return new Vector3(ls.x != 0 ? q.x / ls.x : 0, ls.y != 0 ? q.y / ls.y : 0, ls.z != 0 ? q.z / ls.z : 0);
 		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position += TransformDirection(translation);
-		}
 	}
 }
