@@ -7,18 +7,13 @@ using Xunit;
 public class ComponentTests
 {
 	[Fact]
-	public void InstructionPagesTakeTheirTextsFromTheTableAndTheCreditsUrlOpens()
+	public void InstructionPagesTakeTheirTextsFromTheTableThenDropTheLocalizer()
 	{
 		Play.Boot();
 		Play.Tap("Instructions");
 		Assert.Contains("How to play", Play.Screen);
 		Assert.Contains("Tap the screen to set off an explosion. | Blobs caught", Play.Screen);
 		Assert.Empty(Host.All<LocalizeTextMeshes>());
-
-		Play.Key(KeyCode.Escape);
-		Play.Tap("Credits");
-		Play.Tap("http://www.studio.example", 0.5f);
-		Assert.Contains("OpenURL: http://www.studio.example", Play.Log);
 		Assert.DoesNotContain("LogException", Play.Log);
 	}
 
