@@ -112,14 +112,7 @@ public class ChallengeTests
 	{
 		Play.Boot();
 		Play.Tap("Challenge", 0);
-		for (int i = 0; i < 300 && !Host.All<Blob>().Any(); i++)
-		{
-			Host.Step();
-		}
-		// Still spawning: with no speed they keep the places given below.
-		List<Blob> blobs = Host.All<Blob>().ToList();
-		blobs.ForEach(b => b.speed = 0);
-		Play.Wait(7);
+		List<Blob> blobs = Play.StillBlobs();
 		// A line of single hops, then two blobs in one step, and one out of reach.
 		float[,] at = { { -2.5f, 0 }, { -1, 0 }, { 0.5f, 0 }, { 2, 0.5f }, { 2, -0.5f }, { -2.5f, 2 } };
 		for (int i = 0; i < blobs.Count; i++)
@@ -165,6 +158,12 @@ public class ChallengeTests
 		manager.DefaultLevelBackground();
 		Play.Wait(1);
 		Assert.Equal("Background0Zero", ShownBackground());
+
+		// A complemented index shows the other texture of its pair.
+		manager.JumpToLevelBackground(~1);
+		Play.Wait(1);
+		Assert.Equal("Background1One", ShownBackground());
+		Assert.Equal("Background1Zero", Transition().GetTexture("_Texture2").name);
 	}
 
 	[Fact]

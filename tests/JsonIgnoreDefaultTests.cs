@@ -8,6 +8,7 @@ public class JsonIgnoreDefaultTests
 	{
 		[JsonIgnoreDefault] public int count;
 		[JsonIgnoreDefault] public string Name { get; set; }
+		[JsonIgnoreDefault] public int? limit;
 		public int plain;
 	}
 
@@ -20,12 +21,14 @@ public class JsonIgnoreDefaultTests
 	public void IgnoresOnlyMarkedMembersAtTheirDefault()
 	{
 		var atDefault = new Sample();
-		var set = new Sample { count = 3, Name = "x", plain = 0 };
+		var set = new Sample { count = 3, Name = "x", plain = 0, limit = 0 };
 
 		Assert.True(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("count"), atDefault));
 		Assert.False(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("count"), set));
 		Assert.True(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("Name"), atDefault));
 		Assert.False(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("Name"), set));
+		Assert.True(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("limit"), atDefault));
+		Assert.False(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("limit"), set));
 		Assert.False(JsonIgnoreDefaultAttribute.ShouldIgnore(Member("plain"), set));
 		Assert.False(JsonIgnoreDefaultAttribute.ShouldIgnore(null, set));
 	}

@@ -1,6 +1,8 @@
 // Starts the example's scenes on the engine stand-in for a test and gives input the way a user would.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 static class Play
@@ -48,5 +50,18 @@ static class Play
 	public static void Wait(float seconds)
 	{
 		Host.Run(seconds);
+	}
+
+	// The board's blobs, given no speed while still spawning so that they keep the places a test gives them.
+	public static List<Blob> StillBlobs()
+	{
+		for (int i = 0; i < 300 && !Host.All<Blob>().Any(); i++)
+		{
+			Host.Step();
+		}
+		List<Blob> blobs = Host.All<Blob>().ToList();
+		blobs.ForEach(b => b.speed = 0);
+		Host.Run(7);
+		return blobs;
 	}
 }

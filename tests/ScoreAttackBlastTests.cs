@@ -116,6 +116,27 @@ public class ScoreAttackBlastTests
 	}
 
 	[Fact]
+	public void QuittingDuringAChainReactionLeavesTheBlobsThatAreLeavingUnhit()
+	{
+		// Seed 3 gives the second blob a short delay before it leaves, so it is leaving when the first one's
+		// explosion reaches it.
+		Play.Boot(false, 3);
+		Play.Tap("Score Attack", 0);
+		List<Blob> blobs = Play.StillBlobs();
+		// A line 1.5 apart: the touch pops the first, whose explosion reaches the second after the quit.
+		for (int i = 0; i < blobs.Count; i++)
+		{
+			blobs[i].transform.position = new Vector3(-2.5f + 1.5f * i, 0, blobs[i].transform.position.z);
+		}
+		Host.Tap(Camera.main.WorldToScreenPoint(new Vector2(-3.5f, 0)));
+		Play.Key(KeyCode.Escape, 0.1f);
+		Play.Tap("Quit", 6);
+		Assert.Equal(-1, blobs[1].ExplosionLevel);
+		Assert.Contains("[Score Attack]", Play.Screen);
+		Assert.DoesNotContain("LogException", Play.Log);
+	}
+
+	[Fact]
 	public void CheckpointsRoundDownToFiftiesAndLieAtLeastFiftyAbove()
 	{
 		Assert.Equal(50, GameControllerScoreAttack.GetCheckpointForStartScore(0));
@@ -185,6 +206,15 @@ public class ScoreAttackBlastTests
 		Play.Wait(2);
 		Assert.Contains("[Score Attack]", Play.Screen);
 		Assert.Empty(Host.GuiDrawn);
+
+		// Escape on the game-over screen leaves like Back, taking the in-game menu with it.
+		GameStateController.Instance.OnStartGame(GameMode.Blast);
+		Play.Wait(1);
+		Assert.True(Host.PressGuiButton("START"));
+		PlayToGameOver(null, out earned);
+		Play.Key(KeyCode.Escape, 2);
+		Assert.Contains("[Score Attack]", Play.Screen);
+		Assert.Empty(Host.All<InGameMenuManager>());
 		Assert.DoesNotContain("LogException", Play.Log);
 	}
 

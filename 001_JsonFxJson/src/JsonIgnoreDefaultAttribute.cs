@@ -37,7 +37,7 @@ namespace JsonFx.Json
 				{
 					// A boxed int field holding 0 equals the new default int 0, so it returns
 					// true.
-					return Activator.CreateInstance(type).Equals(memberValue);
+					return Object.Equals(Activator.CreateInstance(type), memberValue);
 				}
 
 				return (memberValue == null);
@@ -50,7 +50,7 @@ namespace JsonFx.Json
 
 				if (type.IsValueType)
 				{
-					return Activator.CreateInstance(type).Equals(memberValue);
+					return Object.Equals(Activator.CreateInstance(type), memberValue);
 				}
 
 				return (memberValue == null);

@@ -21,7 +21,7 @@ public class AnimatedSprite : MonoBehaviour
 	public bool randomStartFrame = false;
 	public float scale = 1f;
 	
-	private int frameIndex = -1;
+	private int frameIndex = 0;
 	
 	private bool looping = true;
 	

@@ -343,8 +343,8 @@ public class Blob : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Every overlapping explosion pushes the blob, but only the first one kills it and counts it
-	/// in the chain; later hits return false.
+	/// Every overlapping explosion pushes the blob, but only the first one that finds it idle kills
+	/// it and counts it in the chain; later hits, and hits while spawning or leaving, return false.
 	/// </summary>
 	public bool HitByExplosion(Explosion explosion){
 		
@@ -358,7 +358,7 @@ public class Blob : MonoBehaviour {
 		
 		
 		//Handle explosion implications
-		if (hitByExplosion) 
+		if (hitByExplosion || stateMachine.CurrentState != State.Idle) 
 		{
 			return false;
 		}

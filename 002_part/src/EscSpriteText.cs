@@ -481,7 +481,7 @@ public class EscSpriteText : MonoBehaviour {
             xMinUV = spriteBounds.xMin / (float)spriteTexture.width;
             // The visible window starts at the text's left edge and is as wide as the display
             // rect, so Update's offset slides it along.
-            xMaxUV = (spriteWidth) / (float)spriteTexture.width;
+            xMaxUV = (spriteBounds.xMin + spriteWidth) / (float)spriteTexture.width;
         } else {           
             spriteWidth = spriteBounds.width;
             spriteHeight = spriteBounds.height;

@@ -489,9 +489,9 @@ public class GameControllerBlast : GameController {
             StartGame(0);
         };
 
-        // Hardware back or menu ends the game without destroying theInGameMenu, unlike the left
-        // button.
+        // Hardware back or menu ends the game like the left button.
         twoButtonMenu.AddHardwareCallback(() => {                 
+            GameObject.Destroy(theInGameMenu.gameObject);
             GameStateController.Instance.OnGameFinished();
         }, KeyCode.Menu, KeyCode.Escape);
 

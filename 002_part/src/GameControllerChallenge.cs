@@ -140,6 +140,7 @@ public class GameControllerChallenge : GameController
 
             menu.AddHardwareCallback(delegate
             {
+                Destroy(theInGameMenu.gameObject);
                 GameStateController.Instance.OnGameFinished();
             }, KeyCode.Menu, KeyCode.Escape);
         }
@@ -375,6 +376,7 @@ public class GameControllerChallenge : GameController
 
         menu.AddHardwareCallback(delegate
         {
+            Destroy(theInGameMenu.gameObject);
             GameStateController.Instance.OnGameFinished();
         }, KeyCode.Menu, KeyCode.Escape);
     }

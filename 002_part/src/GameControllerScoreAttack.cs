@@ -188,6 +188,7 @@ public class GameControllerScoreAttack : GameController
 
             menu.AddHardwareCallback(delegate
             {
+                Destroy(theInGameMenu.gameObject);
                 GameStateController.Instance.OnGameFinished();
             }, KeyCode.Menu, KeyCode.Escape);
         }
@@ -511,6 +512,7 @@ public class GameControllerScoreAttack : GameController
 
         menu.AddHardwareCallback(delegate
         {
+            Destroy(theInGameMenu.gameObject);
             GameStateController.Instance.OnGameFinished();
         }, KeyCode.Menu, KeyCode.Escape);
 

@@ -29,6 +29,7 @@ public class InstructionsScreenManager : MonoBehaviour {
 		tbms.AddHardwareCallback( 
 			delegate() {
 				MenuController.Instance.CurrentState = MenuController.State.MainMenu;
+				Destroy(gameObject);
 			},
             KeyCode.Escape, KeyCode.Menu);
 	}

@@ -224,7 +224,7 @@ public class LevelBackground : MonoBehaviour {
             // non-negative pending index always differs from them and forces a reload.
             currentParametric = 1.0f;
             activeOneMaterial.mainTexture = activeZeroMaterial.mainTexture;
-            activeZeroMaterial.mainTexture = texturePairArray[nextZeroTextureIndex].zeroTexture;
+            activeZeroMaterial.mainTexture = nextZeroTextureIndex >= 0 ? texturePairArray[nextZeroTextureIndex].zeroTexture : texturePairArray[~nextZeroTextureIndex].oneTexture;
             zeroTextureIndex = ~nextOneTextureIndex;
             oneTextureIndex = ~nextZeroTextureIndex;
             activeTransitionMaterial.SetTexture("_MainTex", activeZeroMaterial.mainTexture);

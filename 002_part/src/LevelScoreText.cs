@@ -123,10 +123,10 @@ public class LevelScoreText : MonoBehaviour {
 
     void PopText() {
         Text.text = DisplayString;
-        iTween.stop(gameObject);
+        iTween.stopType(gameObject, iTween.FunctionType.scale);
             
         // Jumps to idleScale times scalePercentage (1.2 by default), then eases back over
-        // scaleTime; stopping first keeps two tweens from running on the object together.
+        // scaleTime; stopping first keeps two scale tweens from running on the object together.
         transform.localScale =  idleScale * scalePercentage;
         iTween.scaleTo(gameObject, scaleTime, null, idleScale, easingType);
     }

@@ -184,7 +184,7 @@ public class StateMachine<StateEnum, EventEnum>
 
         if (!foundTransition)
         {
-            throw new InvalidOperationException(StateMachineType + ": Event " + theEvent + " couldn't transition from state " + currentState.Value);
+            throw new InvalidOperationException(StateMachineType + ": Event " + theEvent + " couldn't transition from state " + currentState);
         }
     }
 
