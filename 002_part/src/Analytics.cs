@@ -12,7 +12,7 @@ public static class Analytics
 		Record("Init");
 	}
 
-	public static void StatRecordRecordStatCurrentLocale()
+	public static void StatRecordCurrentLocale()
 	{
 		Record("CurrentLocale locale=" + CultureInfo.CurrentCulture.Name);
 	}

@@ -6,6 +6,6 @@ public class GameStart : MonoBehaviour
     void Start()
     {
         // Records the device locale once at startup.
-        Analytics.StatRecordRecordStatCurrentLocale();
+        Analytics.StatRecordCurrentLocale();
     }
 }

@@ -87,8 +87,8 @@ public class InGameMenuManager : MonoBehaviour {
 	
 	public bool IsMouseDownCornerButton()
 	{
-		HitCollider hardwareCollider = cornerButton.GetComponent<HitCollider>();
-		return hardwareCollider.IsMouseDownOnThis;
+		HitCollider cornerCollider = cornerButton.GetComponent<HitCollider>();
+		return cornerCollider.IsMouseDownOnThis;
 	}
 
 	/// <summary>
@@ -146,7 +146,7 @@ public class InGameMenuManager : MonoBehaviour {
 	/// </summary>
 	void CreateFullPauseMenu()
 	{
-		FourButtonMenuScreen fbmc = UIUtil.Instance.CreateFourButtonMenuScree();
+		FourButtonMenuScreen fbmc = UIUtil.Instance.CreateFourButtonMenuScreen();
 
 		fbmc.HeaderTextKey     = fullMenuHeaderText;
 		fbmc.SubHeaderTextKey  = "PAUSE";

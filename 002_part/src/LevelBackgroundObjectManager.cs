@@ -66,8 +66,8 @@ public class LevelBackgroundObjectManager: MonoBehaviour {
         int numBackgroundObjects = backgroundObjects.Count;
         int objOffset = Random.Range(0, numBackgroundObjects);
         for(int i = 0; i < numBackgroundObjects; i++) {
-            int doubleObjOffset = Mathfx.ModIndex(i + objOffset, numBackgroundObjects);
-            currentBackgroundObjectList.Add(backgroundObjects[doubleObjOffset]);
+            int objIndex = Mathfx.ModIndex(i + objOffset, numBackgroundObjects);
+            currentBackgroundObjectList.Add(backgroundObjects[objIndex]);
         }
 
         if(Random.value >= 0.5f) {

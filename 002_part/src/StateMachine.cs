@@ -172,13 +172,13 @@ public class StateMachine<StateEnum, EventEnum>
         // Having an event be in the enum and not have any defined transitions is somewhat bad.
         bool foundTransition = false;
         Dictionary<int, TransitionInformation> startStateToTransition;
-        TransitionInformation transferInformation;
+        TransitionInformation transitionInformation;
         // If this event has no transition from the current state, the call throws rather than
         // being ignored.
         if (eventInformation.TryGetValue(theEvent, out startStateToTransition)
-            && startStateToTransition.TryGetValue(StateEnumWrapper(currentState), out transferInformation))
+            && startStateToTransition.TryGetValue(StateEnumWrapper(currentState), out transitionInformation))
         {
-            SetState(transferInformation.desiredState, transferInformation.stateChangeFunction);
+            SetState(transitionInformation.desiredState, transitionInformation.stateChangeFunction);
             foundTransition = true;
         }
 

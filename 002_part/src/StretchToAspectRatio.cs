@@ -16,8 +16,8 @@ public class StretchToAspectRatio : MonoBehaviour
 
         float uvScale = ratio / nativeAspectRatio;
         
-        Vector3 pos = transform.localScale;
-        pos.x *= uvScale;
-        transform.localScale = pos;
+        Vector3 scale = transform.localScale;
+        scale.x *= uvScale;
+        transform.localScale = scale;
 	}
 }

@@ -92,7 +92,7 @@ public class UIUtil : MonoBehaviour
         return threeButtonMenu.GetComponent(typeof(ThreeButtonMenuScreen)) as ThreeButtonMenuScreen;
     }
 
-    public FourButtonMenuScreen CreateFourButtonMenuScree()
+    public FourButtonMenuScreen CreateFourButtonMenuScreen()
     {
         GameObject fourButtonMenu = InstantiateMenu(fourButtonMenuPrefab);
         return fourButtonMenu.GetComponent<FourButtonMenuScreen>();

@@ -16,7 +16,7 @@ public class VolumeControlMenu : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        FourButtonMenuScreen volumeControlMenu = UIUtil.Instance.CreateFourButtonMenuScree();
+        FourButtonMenuScreen volumeControlMenu = UIUtil.Instance.CreateFourButtonMenuScreen();
 
         volumeControlMenu.HeaderTextKey = "VOLUME";
         // GetVolumeLevelAsInt scales the 0-1 listener volume by 100, so full volume prints "100%".
