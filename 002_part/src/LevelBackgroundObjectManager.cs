@@ -97,7 +97,7 @@ public class LevelBackgroundObjectManager: MonoBehaviour {
             return;
         // Staggers growth. With 4 objects and t = 0.6, growTime 2.4 gives 2.4, 1.4, 0.4 and -0.6,
         // which the children clamp to full, full, 40% and none.
-        float growTime = t * (float)currentBackgroundObjectList.Count;
+        float growTime = t * currentBackgroundObjectList.Count;
         for(int i = 0; i < currentBackgroundObjectList.Count; i++) {
             if(currentBackgroundObjectList[i] == null) {
                 continue;

@@ -75,10 +75,6 @@ public class LevelScoreText : MonoBehaviour {
     }
 
     void Start() {
-
-        Vector3 originalScale = transform.localScale;
-        transform.localScale = originalScale;
-
         // Until this runs, idleScale holds the field's initial tiny value, which any earlier pop
         // would use.
         idleScale = transform.localScale;

@@ -237,11 +237,9 @@ public class StateMachine<StateEnum, EventEnum>
         if (state == null)
             return int.MinValue;
 
-        Enum s = state.Value as Enum;
-
         // Convert.ToInt32 reads the enum's underlying value, so a member declared as 3 becomes key
         // 3.
-        int val = Convert.ToInt32(s);
+        int val = Convert.ToInt32(state.Value);
         if (val == int.MinValue)
         {
             throw new ArgumentException("StateEnumWrapper doesn't support enumerated types that have a value of " + val);

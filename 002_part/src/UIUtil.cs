@@ -57,7 +57,7 @@ public class UIUtil : MonoBehaviour
 
         GameObject go = new GameObject("One Shot Audio (" + clip.name + ")");
         go.transform.position = Vector3.zero;
-        AudioSource source = go.AddComponent<AudioSource>() as AudioSource;
+        AudioSource source = go.AddComponent<AudioSource>();
         source.clip = clip;
         source.loop = false;
         // Very large distances keep the clip at about full volume wherever the listener is.

@@ -15,7 +15,7 @@ public static class Util
     public static void ResetSaveGame()
     {
         PlayerPrefs.DeleteAll();
-        DestroyGameObject(((Component)HighScoreManager.Instance).gameObject);
+        DestroyGameObject(HighScoreManager.Instance.gameObject);
     }
 	
 	public static bool DebugDraw {
@@ -72,7 +72,7 @@ public static class Util
     {
         if (that == null)
         {
-            cachedT = (T)null;
+            cachedT = null;
             return;
         }
 
