@@ -230,12 +230,12 @@ public abstract class GameController : MonoBehaviour {
 		if (lockoutAspect < desiredScreenRatio)
 		{
 			// the height is bounded by desiredScreenRatio
-			lockoutOrthoHeight = aspectOrthoWidth * (2.0f / 3.0f);
+			lockoutOrthoHeight = aspectOrthoWidth * (desiredScreenRatioVertical / desiredScreenRatioHorizontal);
 		}
 		else if (lockoutAspect > desiredScreenRatio)
 		{
 			// the width is bounded by desiredScreenRatio
-			lockoutOrthoWidth = lockoutOrthoHeight * (3.0f / 2.0f);
+			lockoutOrthoWidth = lockoutOrthoHeight * desiredScreenRatio;
 		}
 
 		// The walls come from this 3:2 box; screenArea is replaced by the wider camera view once

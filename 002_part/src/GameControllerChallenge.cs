@@ -107,7 +107,7 @@ public class GameControllerChallenge : GameController
 
         // The saved value is the next level to play, stored when a level is won; 0 means no
         // progress, so the continue prompt is skipped.
-        int startLevel = PlayerPrefs.GetInt("EndlessSaveGameLevel", 0);
+        int startLevel = PlayerPrefs.GetInt(Util.EndlessSaveGameLevelKey, 0);
         if (startLevel != 0)
         {
             // Built before the menu so the level and requirement strings show the saved level.
@@ -241,7 +241,7 @@ public class GameControllerChallenge : GameController
 		if (!didNotifyOfGameWon && DestroyedEnoughBlobsToWin())
 		{
             // Progress is saved the moment the target is hit, even before chain reactions finish.
-            PlayerPrefs.SetInt("EndlessSaveGameLevel", initializationData.NextLevel);
+            PlayerPrefs.SetInt(Util.EndlessSaveGameLevelKey, initializationData.NextLevel);
             PlayerPrefs.Save();
             EnqueueMessagePreLocalized(
 				Localization.String("CHALLENGE_MODE_LEVEL_WON_HEADER"),

@@ -149,7 +149,7 @@ public class GameControllerScoreAttack : GameController
         }
 
         // The highest checkpoint score reached; 0 means none, so the game starts fresh.
-        int savedStartPoint = PlayerPrefs.GetInt("ChallengeCheckpoint", 0);
+        int savedStartPoint = PlayerPrefs.GetInt(Util.ChallengeCheckpointSaveGameKey, 0);
         if (savedStartPoint != 0)
         {
             ThreeButtonMenuScreen menu = UIUtil.Instance.CreateThreeButtonMenuScreen();
@@ -432,12 +432,12 @@ public class GameControllerScoreAttack : GameController
             theInGameMenu.PopIn();
             checkpointStartScore = nextCheckpoint;
 
-            int highestCheckPoint = PlayerPrefs.GetInt("ChallengeCheckpoint", 0);
+            int highestCheckPoint = PlayerPrefs.GetInt(Util.ChallengeCheckpointSaveGameKey, 0);
             // Only a higher checkpoint than the stored one is saved, so an earlier restart never
             // lowers progress.
             if (highestCheckPoint < checkpointStartScore)
             {
-            	PlayerPrefs.SetInt("ChallengeCheckpoint", checkpointStartScore);
+            	PlayerPrefs.SetInt(Util.ChallengeCheckpointSaveGameKey, checkpointStartScore);
             	PlayerPrefs.Save();
             }
 

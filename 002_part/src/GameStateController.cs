@@ -75,11 +75,11 @@ public class GameStateController: MonoBehaviour {
         yield return null;
         yield return null;
 
-        if(PlayerPrefs.GetInt("AchievementUpdateFromSave", 0) == 0) {
-            AchievementManager.Instance.SetAchievementChallengeCleared(PlayerPrefs.GetInt("EndlessSaveGameLevel", 0));
-            AchievementManager.Instance.SetAchievementScoreAttackCheckpointReached(PlayerPrefs.GetInt("ChallengeCheckpoint", 0));
+        if(PlayerPrefs.GetInt(Util.AchievementUpdateFromSave, 0) == 0) {
+            AchievementManager.Instance.SetAchievementChallengeCleared(PlayerPrefs.GetInt(Util.EndlessSaveGameLevelKey, 0));
+            AchievementManager.Instance.SetAchievementScoreAttackCheckpointReached(PlayerPrefs.GetInt(Util.ChallengeCheckpointSaveGameKey, 0));
             AchievementManager.Instance.SendAchievements();
-            PlayerPrefs.SetInt("AchievementUpdateFromSave", 1);
+            PlayerPrefs.SetInt(Util.AchievementUpdateFromSave, 1);
             PlayerPrefs.Save();
         }
         
