@@ -1,4 +1,4 @@
-// Jobs 15 and 16: the scene components that no code names, and the platform calls.
+// The scene components that no code names, and the platform calls.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

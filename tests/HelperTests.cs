@@ -1,4 +1,4 @@
-// Job 17: the save reset, UIUtil's GUI helpers and the rules of WeightedTable and Util.
+// The save reset, UIUtil's GUI helpers and the rules of WeightedTable and Util.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 1 to 6 and 10: start-up, main menu, options, instructions, credits, high scores and the pause menu, through the example's scenes.
+// Start-up, main menu, options, instructions, credits, high scores and the pause menu, through the example's scenes.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 8 (Score Attack) and 9 (Blast): each played to its end through the example's scenes, and the rules they rest on.
+// Score Attack and Blast, each played to its end through the example's scenes, and the rules they rest on.
 using System;
 using System.Collections;
 using System.Collections.Generic;

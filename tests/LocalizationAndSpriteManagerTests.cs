@@ -1,8 +1,8 @@
-// The game's own classes that the first commit called but did not hold: the string table and the sprite manager's slots.
+// The game's string table and the sprite manager's slots.
 using UnityEngine;
 using Xunit;
 
-public class OwnClassesTests
+public class LocalizationAndSpriteManagerTests
 {
 	[Fact]
 	public void StringsFillTheirPlacesGroupDigitsAndShowAnUnknownKey()
